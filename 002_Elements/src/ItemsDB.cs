@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Scene component holding the orb definitions and recipe table that GameManager queries.
+/// </summary>
+public class ItemsDB : MonoBehaviour
+{
+    //editor settings
+    public List<bool> itemsFoldout;
+    public List<bool> transitionsFoldout;
+
+    public List<ItemData> _itemsBase;
+
+    public List<ItemTransformation> _transformationsBase;
+
+    public List<ItemData> ItemsBase
+    {
+        get
+        {
+            return _itemsBase;
+        }
+        set
+        {
+            _itemsBase = value;
+        }
+    }
+
+    public List<ItemTransformation> TransformationsBase
+    {
+        get
+        {
+            return _transformationsBase;
+        }
+        set
+        {
+            _transformationsBase = value;
+        }
+    }
+
+    /// <summary>
+    /// Replaces an entry with the same code, or appends. Returns the old index, or -1 when the item
+    /// was appended.
+    /// </summary>
+    public int addItem(ItemIndex code, GameObject prefab, Sprite sprite, Material material)
+    {
+        ItemData data = new ItemData(code, prefab);
+        data.orbEmblem = sprite;
+        data.orbMaterial = material;
+        int index = _itemsBase.IndexOf(data);
+        if (index > -1)
+        {
+            _itemsBase[index] = data;
+        }
+        else
+        {
+            _itemsBase.Add(data);
+        }
+        return index;
+    }
+
+    /// <summary>
+    /// Same upsert as addItem, keyed by the ingredient pair regardless of order; returns -1 when
+    /// appended.
+    /// </summary>
+    public int addTransition(ItemIndex item1, ItemIndex item2, ItemIndex result)
+    {
+        ItemTransformation transformation = new ItemTransformation(item1, item2, result);
+        int index = _transformationsBase.IndexOf(transformation);
+        if (index > -1)
+        {
+            _transformationsBase[index] = transformation;
+        }
+        else
+        {
+            _transformationsBase.Add(transformation);
+        }
+        return index;
+    }
+
+    /// <summary>
+    /// Throws when the pair has no recipe (EmptyItem) or the result has no entry in the item list.
+    /// </summary>
+    public ItemIndex getTransformItems(ItemIndex item1, ItemIndex item2)
+    {
+        ItemIndex resultedItemCode = findResult(item1, item2);
+
+        for(int i = 0; i < _itemsBase.Count; i++)
+        {
+            if(resultedItemCode == _itemsBase[i].Code)
+            {
+                return _itemsBase[i].Code;
+            }
+        }
+        throw new System.Exception("No Item Data Found");
+    }
+
+    /// <summary>
+    /// EmptyItem signals no recipe for this pair.
+    /// </summary>
+    public ItemIndex findResult(ItemIndex item1, ItemIndex item2)
+    {
+        ItemTransformation searchPattern = new ItemTransformation(item1, item2, ItemIndex.EmptyItem);
+        int index = _transformationsBase.IndexOf(searchPattern);
+        if (index > -1)
+        {
+            return _transformationsBase[index].Result;
+        }
+
+        return ItemIndex.EmptyItem;
+    }
+
+    /// <summary>
+    /// Returns null when the code has no definition.
+    /// </summary>
+    public ItemData getItemData(ItemIndex code)
+    {
+        ItemData tempData;
+        for (int i = 0; i < _itemsBase.Count; i++)
+        {
+            tempData = _itemsBase[i];
+            if (tempData.Code == code)
+            {
+                return tempData;
+            }
+        }
+        return null;
+    }
+}
