@@ -47,12 +47,12 @@ public class ItemsDBEditor : Editor
             if (GUILayout.Button("Add"))
             {
                 // addItem's return value decides where the matching foldout flag goes. A value of
-                // -1 or lower appends the flag, and any other value inserts it at that position,
-                // so itemsFoldout stays index-aligned with ItemsBase.
+                // -1 or lower appends the flag, and any other value resets the replaced entry's
+                // flag, so itemsFoldout stays index-aligned with ItemsBase.
                 int index = thisDB.addItem(editedItemCode, editedItemPrefab, editedItemSprite, editedItemMaterial);
                 if (index > -1)
                 {
-                    thisDB.itemsFoldout.Insert(index,false);
+                    thisDB.itemsFoldout[index] = false;
                 }
                 else
                 {
@@ -98,12 +98,12 @@ public class ItemsDBEditor : Editor
             newResult = (ItemIndex)EditorGUILayout.EnumPopup("result Code", newResult);
             if (GUILayout.Button("Add"))
             {
-                // The same rule as for items applies here: the returned index places the flag so
+                // The same rule as for items applies here: the returned index picks the flag so
                 // transitionsFoldout tracks TransformationsBase entry for entry.
                 int index = thisDB.addTransition(new1,new2,newResult);
                 if (index > -1)
                 {
-                    thisDB.transitionsFoldout.Insert(index, false);
+                    thisDB.transitionsFoldout[index] = false;
                 }
                 else
                 {
