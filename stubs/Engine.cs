@@ -42,7 +42,6 @@ namespace UnityEngine
             map[original] = clone;
             map[original.transform] = clone.transform;
             clone.transform.localPosition = original.transform.localPosition;
-            clone.transform.forward = original.transform.forward;
             foreach (var part in original.components.Skip(1))
             {
                 var copy = (Component)part.MemberwiseClone();

@@ -4,6 +4,17 @@ using Xunit;
 
 public class InspectorTests
 {
+    /// <summary>
+    /// The inspector of the example's ItemsDB with only "Edit Transitions" open.
+    /// </summary>
+    static Editor RecipeEditor(Game game)
+    {
+        var editor = Editor.CreateEditor(game.db);
+        Game.Fold(editor, "Edit Items", false);
+        Game.Fold(editor, "Edit Transitions", true);
+        return editor;
+    }
+
     [Fact]
     public void AddingAnItemReplacesItsCodeOrAppendsWithOneFlagEach()
     {
@@ -51,9 +62,7 @@ public class InspectorTests
     public void AddingARecipeTheOtherWayRoundReplacesIt()
     {
         var game = PlayTests.Fresh();
-        var editor = Editor.CreateEditor(game.db);
-        Game.Fold(editor, "Edit Items", false);
-        Game.Fold(editor, "Edit Transitions", true);
+        var editor = RecipeEditor(game);
         Inspector.Pick("Item 1 Code", ItemIndex.Water);
         Inspector.Pick("Item 2 Code", ItemIndex.Fire);
         Inspector.Pick("result Code", ItemIndex.Geyser);
@@ -69,9 +78,7 @@ public class InspectorTests
     public void TheRecipeListKeepsIngredientsAscendingAndRemovesWithTheFlag()
     {
         var game = PlayTests.Fresh();
-        var editor = Editor.CreateEditor(game.db);
-        Game.Fold(editor, "Edit Items", false);
-        Game.Fold(editor, "Edit Transitions", true);
+        var editor = RecipeEditor(game);
         Game.Fold(editor, "Transformations", true);
         Game.Fold(editor, "Earth+Water->Mud", true);
 
