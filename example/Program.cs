@@ -163,6 +163,16 @@ public class Game
         Settle();
     }
 
+    public Door DoorOf(int room, string name)
+    {
+        return (Door)Get(rooms[room], name);
+    }
+
+    public OrbController OrbAt(int room)
+    {
+        return ((Transform)Get(rooms[room], "spawnPoint")).GetComponentInChildren<OrbController>();
+    }
+
     public string Report()
     {
         var text = new StringBuilder();
@@ -171,10 +181,10 @@ public class Game
             text.Append("Room " + number + ":");
             foreach (var name in doors)
             {
-                var door = (Door)Get(rooms[number], name);
+                var door = DoorOf(number, name);
                 text.Append($" {name} {(door.isOpen ? "open" : "closed")} {door.door.position.y:0.00};");
             }
-            var orb = ((Transform)Get(rooms[number], "spawnPoint")).GetComponentInChildren<OrbController>();
+            var orb = OrbAt(number);
             text.AppendLine(orb == null ? " no orb" : $" orb {orb.Item}, emblem {orb.GetComponentInChildren<SpriteRenderer>().sprite}, material {orb.GetComponent<Renderer>().material}");
         }
         return text.ToString();

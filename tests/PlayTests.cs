@@ -25,19 +25,9 @@ public class PlayTests
         return game;
     }
 
-    static Door DoorOf(Game game, int room, string name)
-    {
-        return (Door)Game.Get(game.rooms[room], name);
-    }
-
     static bool[] OpenDoors(Game game, int room)
     {
-        return Game.doors.Select(name => DoorOf(game, room, name).isOpen).ToArray();
-    }
-
-    static OrbController OrbAt(Game game, int room)
-    {
-        return ((Transform)Game.Get(game.rooms[room], "spawnPoint")).GetComponentInChildren<OrbController>();
+        return Game.doors.Select(name => game.DoorOf(room, name).isOpen).ToArray();
     }
 
     [Fact]
@@ -58,18 +48,18 @@ public class PlayTests
     public void ARoomStartTakesItsDoorHeightsOpensItsCenterDoorAndListens()
     {
         var game = Fresh(settle: false);
-        var start = DoorOf(game, 2, "nextRoomDoor").door.position.y;
+        var start = game.DoorOf(2, "nextRoomDoor").door.position.y;
         Game.Settle();
 
         foreach (var name in Game.doors)
         {
-            Assert.Equal(start + 2, DoorOf(game, 2, name).yOpened);
-            Assert.Equal(start, DoorOf(game, 2, name).yClosed);
+            Assert.Equal(start + 2, game.DoorOf(2, name).yOpened);
+            Assert.Equal(start, game.DoorOf(2, name).yClosed);
         }
         Assert.Equal(new[] { false, false, true, false }, OpenDoors(game, 2));
-        Assert.Equal(start + 2, DoorOf(game, 2, "centerRoomDoor").door.position.y);
+        Assert.Equal(start + 2, game.DoorOf(2, "centerRoomDoor").door.position.y);
         GameManager.instance.triggerRoomChange(3);
-        Assert.NotNull(OrbAt(game, 2));
+        Assert.NotNull(game.OrbAt(2));
     }
 
     [Fact]
@@ -81,10 +71,10 @@ public class PlayTests
         Assert.Equal(new[] { false, true, true, true }, OpenDoors(game, 1));
         for (int room = 1; room <= 4; room++)
         {
-            foreach (var door in Game.doors.Select(name => DoorOf(game, room, name)))
+            foreach (var door in Game.doors.Select(name => game.DoorOf(room, name)))
                 Assert.Equal(door.isOpen ? door.yOpened : door.yClosed, door.door.position.y);
-            Assert.Equal(room == 1, DoorOf(game, room, "centerRoomDoor").isOpen);
-            var orb = OrbAt(game, room);
+            Assert.Equal(room == 1, game.DoorOf(room, "centerRoomDoor").isOpen);
+            var orb = game.OrbAt(room);
             var item = game.db.getItemData(Game.elements[room]);
             Assert.Equal(Game.elements[room], orb.Item);
             Assert.Same(item.orbEmblem, orb.GetComponentInChildren<SpriteRenderer>().sprite);
@@ -98,7 +88,7 @@ public class PlayTests
         var game = Fresh();
         game.Room(1).SendMessage("OnTriggerEnter", null);
         for (int i = 0; i < 20; i++) Host.Frame();
-        var door = DoorOf(game, 1, "nextRoomDoor");
+        var door = game.DoorOf(1, "nextRoomDoor");
         Assert.InRange(door.door.position.y, door.yClosed + 0.1f, door.yOpened - 0.1f);
 
         game.Room(1).SendMessage("OnTriggerExit", null);
@@ -120,7 +110,7 @@ public class PlayTests
         game.Room(1).SendMessage("OnTriggerExit", null);
         Game.Settle();
         Assert.Equal(new[] { false, false, true, true }, OpenDoors(game, 1));
-        Assert.Equal(DoorOf(game, 1, "centerRoomDoor").yOpened, DoorOf(game, 1, "centerRoomDoor").door.position.y);
+        Assert.Equal(game.DoorOf(1, "centerRoomDoor").yOpened, game.DoorOf(1, "centerRoomDoor").door.position.y);
     }
 
     [Fact]
