@@ -61,6 +61,7 @@ namespace UnityEngine
             if (obj is GameObject gameObject)
             {
                 Host.scene.Remove(gameObject);
+                foreach (var behaviour in gameObject.components.OfType<MonoBehaviour>().Where(b => b.awoken)) behaviour.Call("OnDestroy");
                 foreach (var child in gameObject.transform.children) Destroy(child.gameObject);
             }
         }

@@ -58,8 +58,10 @@ public class PlayTests
         }
         Assert.Equal(new[] { false, false, true, false }, OpenDoors(game, 2));
         Assert.Equal(start + 2, game.DoorOf(2, "centerRoomDoor").door.position.y);
+        Object.Destroy(game.Room(1));
         GameManager.instance.triggerRoomChange(3);
         Assert.NotNull(game.OrbAt(2));
+        Assert.True(game.DoorOf(1, "centerRoomDoor").isOpen);
     }
 
     [Fact]

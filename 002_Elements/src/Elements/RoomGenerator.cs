@@ -35,6 +35,15 @@ namespace Elements
             GameManager.playerRoomChanged += OnRoomChanged;
         }
 
+        // The event is static and outlives the room, so all five subscriptions are removed.
+        private void OnDestroy()
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                GameManager.playerRoomChanged -= OnRoomChanged;
+            }
+        }
+
         /// <summary>
         /// Door is a struct, so it is passed by ref to store the heights in this component's field
         /// instead of a copy.
