@@ -68,7 +68,7 @@ public class ItemsDBEditor : Editor
                 for (int i = 0; i < thisDB.ItemsBase.Count; i++)
                 {
                     EditorGUILayout.BeginVertical("box");
-                    thisDB.itemsFoldout[i] = EditorGUILayout.Foldout(thisDB.itemsFoldout[i], ((ItemIndex)thisDB.ItemsBase[i].Code).ToString());
+                    thisDB.itemsFoldout[i] = EditorGUILayout.Foldout(thisDB.itemsFoldout[i], thisDB.ItemsBase[i].Code.ToString());
                     if (thisDB.itemsFoldout[i])
                     {
                             thisDB.ItemsBase[i].Code = (ItemIndex)EditorGUILayout.EnumPopup("Item Code", thisDB.ItemsBase[i].Code);

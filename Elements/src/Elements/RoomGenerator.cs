@@ -126,7 +126,6 @@ namespace Elements
             // the door exactly into place.
             while (door.position.y > yTargetLocation + 0.1f || door.position.y < yTargetLocation - 0.1f)
             {
-                Vector3 startingPosition = door.position;
                 // Each step covers fixedDeltaTime times speed of the remaining gap; at 0.02 and
                 // speed 1 that is 2% per step.
                 door.position = new Vector3(door.position.x, Mathf.Lerp(door.position.y, yTargetLocation, Time.fixedDeltaTime * animationSpeed), door.position.z);
