@@ -113,13 +113,11 @@ public class ItemsDBBack
     /// </summary>
     public ItemData getItemData(ItemIndex code)
     {
-        ItemData tempData;
         for (int i = 0; i < _itemsBase.Count; i++)
         {
-            tempData = _itemsBase[i];
-            if (tempData.Code == code)
+            if (_itemsBase[i].Code == code)
             {
-                return tempData;
+                return _itemsBase[i];
             }
         }
         return null;

@@ -24,8 +24,7 @@ public class fileSaver<T>
         if (File.Exists(Application.dataPath + "/gamedata/" + _filename + ".dat"))
         {
             string json = File.ReadAllText(Application.dataPath + "/gamedata/" + _filename + ".dat");
-            T data = JsonUtility.FromJson<T>(json);
-            return data;
+            return JsonUtility.FromJson<T>(json);
         }
         else
         {
