@@ -17,8 +17,8 @@ public class ItemsDBEditor : Editor
 
     static bool transformationsEditFoldout = false;
     bool transformationListFoldout = false;
-    ItemIndex new1 = new ItemIndex();
-    ItemIndex new2 = new ItemIndex();
+    ItemIndex newItem1 = new ItemIndex();
+    ItemIndex newItem2 = new ItemIndex();
     ItemIndex newResult = new ItemIndex();
 
     ItemsDB thisDB;
@@ -29,7 +29,7 @@ public class ItemsDBEditor : Editor
         // drawing indexes into them.
         if (thisDB == null)
         {
-            initilize();
+            initialize();
         }
 
         // The target is marked dirty on every inspector repaint, so edits made through the fields
@@ -93,14 +93,14 @@ public class ItemsDBEditor : Editor
         if (transformationsEditFoldout)
         {
             EditorGUILayout.BeginVertical("box");
-            new1 = (ItemIndex)EditorGUILayout.EnumPopup("Item 1 Code", new1);
-            new2 = (ItemIndex)EditorGUILayout.EnumPopup("Item 2 Code", new2);
+            newItem1 = (ItemIndex)EditorGUILayout.EnumPopup("Item 1 Code", newItem1);
+            newItem2 = (ItemIndex)EditorGUILayout.EnumPopup("Item 2 Code", newItem2);
             newResult = (ItemIndex)EditorGUILayout.EnumPopup("result Code", newResult);
             if (GUILayout.Button("Add"))
             {
                 // The same rule as for items applies here: the returned index picks the flag so
                 // transitionsFoldout tracks TransformationsBase entry for entry.
-                int index = thisDB.addTransition(new1,new2,newResult);
+                int index = thisDB.addTransition(newItem1,newItem2,newResult);
                 if (index > -1)
                 {
                     thisDB.transitionsFoldout[index] = false;
@@ -141,7 +141,7 @@ public class ItemsDBEditor : Editor
         }
     }
 
-    void initilize()
+    void initialize()
     {
         thisDB = (ItemsDB)target;
         // The foldout list is created together with its data list, and only when the data list is
